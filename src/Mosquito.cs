@@ -73,6 +73,33 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
     /// </summary>
     public IntVector2 stayPlace;
 
+    public Mosquito(AbstractCreature abstractCreature, World world) : base(abstractCreature, world)
+    {
+        // One small, light chunk: radius 4, mass 0.05; it has no chunk connections.
+        bodyChunks = new BodyChunk[1];
+        bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 4f, 0.05f);
+        // Insect physics: full gravity that MoveTowards cancels in flight, little air drag, a
+        // small bounce, and it floats in water.
+        gravity = 0.9f;
+        airFriction = 0.999f;
+        waterFriction = 0.92f;
+        surfaceFriction = 0.4f;
+        bounce = 0.1f;
+        buoyancy = 0.95f;
+        collisionLayer = 1;
+
+        // The creature's own seed draws its size, so one individual always keeps it; the shared
+        // random state is put back afterwards.
+        UnityEngine.Random.State state = UnityEngine.Random.state;
+        UnityEngine.Random.InitState(abstractCreature.ID.RandomSeed);
+        // Between 0.8 and 1.2, never 0, since Update divides the bloat rate by it.
+        sizeFac = UnityEngine.Random.Range(0.8f, 1.2f);
+        UnityEngine.Random.state = state;
+        // Three bites to eat; the first kills it and the third is the final bite.
+        bites = 3;
+        ChangeMode(Mode.Free);
+    }
+
     public override void PlaceInRoom(Room placeRoom)
     {
         base.PlaceInRoom(placeRoom);

@@ -38,17 +38,17 @@ internal static class NewCreatures
     {
         string sAll = s.ToLower();
 
-        if (s == "mos"
+        if (sAll == "mos"
             )
         {
             return EnumExt_Mosquitoes.Mosquito;
         }
 
-        if (s == "emos"  || s == "e mos" || s == "mose" || s == "mos e" || s == "exploding mosquito")
+        if (sAll == "emos"  || sAll == "e mos" || sAll == "mose" || sAll == "mos e" || sAll == "exploding mosquito")
         {
             return EnumExt_Mosquitoes.ExplodingMosquito;
         }
-        if (s == "amos" || s == "a mos" || s == "mosa" || s == "mos a" || s == "angry mosquito")
+        if (sAll == "amos" || sAll == "a mos" || sAll == "mosa" || sAll == "mos a" || sAll == "angry mosquito")
         {
             return EnumExt_Mosquitoes.AngryMosquito;
         }
