@@ -349,6 +349,7 @@ public class PhysicalObject : UpdatableAndDeletable
                 TerrainImpact(chunk.index, new IntVector2(0, -1), -chunk.vel.y, true);
                 chunk.pos.y = chunk.rad;
                 chunk.vel.y = -chunk.vel.y * bounce;
+                chunk.vel.x *= surfaceFriction;
             }
         }
         graphicsModule?.Update();
