@@ -543,10 +543,17 @@ public class StandardPather : PathFinder
     public MovementConnection FollowPath(WorldCoordinate originPos, bool actuallyFollowingThisPath)
     {
         if (originPos == destination) return null;
+        // A shortcut from this tile is taken when its exit lies nearer the destination.
+        if (AI.creature.realizedCreature.room.shortcuts.TryGetValue(originPos.Tile, out IntVector2 exit) && TileDistance(exit) < TileDistance(originPos.Tile))
+        {
+            return new MovementConnection(MovementConnection.MovementType.ShortCut, originPos, new WorldCoordinate(originPos.room, exit.x, exit.y, -1), 1);
+        }
         int dx = Math.Sign(destination.x - originPos.x), dy = Math.Sign(destination.y - originPos.y);
         var type = dx != 0 && dy != 0 ? MovementConnection.MovementType.OpenDiagonal : MovementConnection.MovementType.Standard;
         return new MovementConnection(type, originPos, new WorldCoordinate(originPos.room, originPos.x + dx, originPos.y + dy, -1), 1);
     }
+
+    private int TileDistance(IntVector2 tile) => Math.Max(Math.Abs(destination.x - tile.x), Math.Abs(destination.y - tile.y));
 }
 
 public class ThreatTracker : AIModule
@@ -669,6 +676,8 @@ public class Room
     public List<UpdatableAndDeletable> updateList = new List<UpdatableAndDeletable>();
     public RoomCamera camera = new RoomCamera();
     public List<SoundID> playedSounds = new List<SoundID>();
+    /// <summary>Shortcut entrance tiles and the exit tile each leads to.</summary>
+    public Dictionary<IntVector2, IntVector2> shortcuts = new Dictionary<IntVector2, IntVector2>();
 
     /// <summary>Places the object and, as the room is seen, starts its graphics and sprites.</summary>
     public void AddObject(UpdatableAndDeletable obj)
@@ -682,12 +691,17 @@ public class Room
         }
     }
 
-    /// <summary>One tick: every object, then collisions between touching chunks, then drawing.</summary>
+    /// <summary>One tick: every object, creatures through the shortcuts they enter, collisions between touching chunks, drawing.</summary>
     public void Update()
     {
         foreach (UpdatableAndDeletable obj in updateList.ToArray())
         {
             if (!obj.slatedForDeletetion) obj.Update(false);
+            if (obj is Creature creature && creature.enteringShortCut is IntVector2 entrance && shortcuts.TryGetValue(entrance, out IntVector2 exit))
+            {
+                creature.enteringShortCut = null;
+                foreach (BodyChunk chunk in creature.bodyChunks) chunk.pos = chunk.lastPos = MiddleOfTile(exit);
+            }
         }
         PhysicalObject[] objects = updateList.OfType<PhysicalObject>().Where(o => !o.slatedForDeletetion).ToArray();
         for (int i = 0; i < objects.Length; i++)

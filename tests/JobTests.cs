@@ -70,6 +70,14 @@ public class JobTests
         m = Spawn<Mosquito>(EnumExt_Mosquitoes.Mosquito, 6, 1);
         Run(20);
         Assert.True(Vector2.Distance(m.firstChunk.pos, lizard.firstChunk.pos) > 200f);
+
+        // A shortcut whose exit lies nearer the prey is taken.
+        Start();
+        Spawn<Player>(Type.Slugcat, 31, 0);
+        room.shortcuts[new RWCustom.IntVector2(2, 5)] = new RWCustom.IntVector2(30, 5);
+        m = Spawn<Mosquito>(EnumExt_Mosquitoes.Mosquito, 2, 5);
+        Run(1);
+        Assert.Equal(30, room.GetTilePosition(m.firstChunk.pos).x);
     }
 
     [Fact]
