@@ -78,7 +78,7 @@ public class CreatureTemplate
         public Relationship(Type type, float intensity) { this.type = type; this.intensity = intensity; }
     }
 
-    public enum WaterRelationship { AirOnly, AirAndSurface, Amphibious }
+    public enum WaterRelationship { AirAndSurface }
 
     public Type type;
     public string name;
@@ -263,8 +263,7 @@ public class AbstractCreatureAI
 
 public class CreatureState
 {
-    public AbstractCreature creature;
-    public CreatureState(AbstractCreature creature) { this.creature = creature; }
+    public CreatureState(AbstractCreature creature) { }
 }
 
 public class HealthState : CreatureState
@@ -315,7 +314,6 @@ public class PhysicalObject : UpdatableAndDeletable
     public AbstractPhysicalObject abstractPhysicalObject;
     public BodyChunk[] bodyChunks;
     public GraphicsModule graphicsModule;
-    public List<Creature.Grasp> grabbedBy = new List<Creature.Grasp>();
     public float gravity = 0.9f, airFriction = 0.999f, waterFriction = 0.9f, bounce = 0.1f, surfaceFriction = 0.5f, buoyancy = 0.5f;
     public int collisionLayer;
     public bool CollideWithTerrain = true, GoThroughFloors;
@@ -334,7 +332,7 @@ public class PhysicalObject : UpdatableAndDeletable
     public virtual void InitiateGraphicsModule() { }
     public virtual void Collide(PhysicalObject otherObject, int myChunk, int otherChunk) { }
     public virtual void TerrainImpact(int chunk, IntVector2 direction, float speed, bool firstContact) { }
-    public virtual void Grabbed(Creature.Grasp grasp) => grabbedBy.Add(grasp);
+    public virtual void Grabbed(Creature.Grasp grasp) { }
 
     public override void Update(bool eu)
     {
@@ -377,7 +375,6 @@ public class Creature : PhysicalObject
         public void Release()
         {
             if (grabber.grasps[graspUsed] == this) grabber.grasps[graspUsed] = null;
-            grabbed.grabbedBy.Remove(this);
         }
     }
 
@@ -588,8 +585,7 @@ public class MovementConnection
 
     public MovementType type;
     public WorldCoordinate startCoord, destinationCoord;
-    public int distance;
-    public MovementConnection(MovementType type, WorldCoordinate startCoord, WorldCoordinate destinationCoord, int distance) { this.type = type; this.startCoord = startCoord; this.destinationCoord = destinationCoord; this.distance = distance; }
+    public MovementConnection(MovementType type, WorldCoordinate startCoord, WorldCoordinate destinationCoord, int distance) { this.type = type; this.startCoord = startCoord; this.destinationCoord = destinationCoord; }
     public IntVector2 StartTile => startCoord.Tile;
     public IntVector2 DestTile => destinationCoord.Tile;
 }
