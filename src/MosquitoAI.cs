@@ -38,6 +38,7 @@ public class MosquitoAI : ArtificialIntelligence
         Vector2 pos = mosquito.firstChunk.pos;
         prey = null;
         Creature threat = null;
+        float preyDist = float.MaxValue, threatDist = float.MaxValue;
         foreach (UpdatableAndDeletable obj in room.updateList)
         {
             if (obj is not Creature other || other == mosquito || other.dead || other.slatedForDeletetion)
@@ -50,16 +51,18 @@ public class MosquitoAI : ArtificialIntelligence
                 continue;
             }
             CreatureTemplate.Relationship.Type relationship = creature.creatureTemplate.CreatureRelationship(other.Template).type;
-            if (relationship == CreatureTemplate.Relationship.Type.Eats && (prey == null || dist < Vector2.Distance(pos, prey.mainBodyChunk.pos)))
+            if (relationship == CreatureTemplate.Relationship.Type.Eats && dist < preyDist)
             {
                 prey = other;
+                preyDist = dist;
             }
             else if (relationship == CreatureTemplate.Relationship.Type.Afraid)
             {
                 threatTracker.AddThreatCreature(other);
-                if (threat == null || dist < Vector2.Distance(pos, threat.mainBodyChunk.pos))
+                if (dist < threatDist)
                 {
                     threat = other;
+                    threatDist = dist;
                 }
             }
         }

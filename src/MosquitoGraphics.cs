@@ -24,6 +24,14 @@ public class MosquitoGraphics : GraphicsModule
         sLeaser.sprites[1] = new FSprite("Circle20");
         sLeaser.sprites[2] = new FSprite("Circle20");
         sLeaser.sprites[3] = new FSprite("pixel");
+        // Thin wings, 3 by 10 units.
+        for (int i = 1; i <= 2; i++)
+        {
+            sLeaser.sprites[i].scaleX = 0.15f;
+            sLeaser.sprites[i].scaleY = 0.5f;
+        }
+        // A needle 8 units long.
+        sLeaser.sprites[3].scaleY = 8f;
         AddToContainer(sLeaser, rCam, null);
     }
 
@@ -40,15 +48,10 @@ public class MosquitoGraphics : GraphicsModule
         // The 20-unit circle drawn 8 units wide when empty and 16 when full, times the size.
         sLeaser.sprites[0].scale = (0.4f + 0.4f * mosquito.bloat) * mosquito.sizeFac;
         sLeaser.sprites[0].rotation = angle;
-        // Thin wings, 3 by 10 units, spread 60 degrees to each side of the needle's line.
-        for (int i = 1; i <= 2; i++)
-        {
-            sLeaser.sprites[i].scaleX = 0.15f;
-            sLeaser.sprites[i].scaleY = 0.5f;
-            sLeaser.sprites[i].rotation = angle + (i == 1 ? -60f : 60f);
-        }
-        // A needle 8 units long whose middle lies 8 units out from the body's centre.
-        sLeaser.sprites[3].scaleY = 8f;
+        // The wings spread 60 degrees to each side of the needle's line.
+        sLeaser.sprites[1].rotation = angle - 60f;
+        sLeaser.sprites[2].rotation = angle + 60f;
+        // The needle's middle lies 8 units out from the body's centre.
         sLeaser.sprites[3].x = pos.x + needle.x * 8f;
         sLeaser.sprites[3].y = pos.y + needle.y * 8f;
         sLeaser.sprites[3].rotation = angle;

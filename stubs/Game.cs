@@ -720,7 +720,11 @@ public class Room
     }
 
     public IntVector2 GetTilePosition(Vector2 pos) => new IntVector2((int)Math.Floor(pos.x / 20f), (int)Math.Floor(pos.y / 20f));
-    public WorldCoordinate GetWorldCoordinate(Vector2 pos) => new WorldCoordinate(0, GetTilePosition(pos).x, GetTilePosition(pos).y, -1);
+    public WorldCoordinate GetWorldCoordinate(Vector2 pos)
+    {
+        IntVector2 tile = GetTilePosition(pos);
+        return new WorldCoordinate(0, tile.x, tile.y, -1);
+    }
     public Vector2 MiddleOfTile(IntVector2 tile) => new Vector2(tile.x * 20f + 10f, tile.y * 20f + 10f);
     public void PlaySound(SoundID soundId, Vector2 pos, float vol, float pitch) => playedSounds.Add(soundId);
     public void PlaySound(SoundID soundId, Vector2 pos) => playedSounds.Add(soundId);
