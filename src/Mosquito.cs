@@ -169,6 +169,7 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
                         LoseAllGrasps();
                         ChangeMode(Mode.Free);
                         Die();
+                        break;
                     }
                     // A full mosquito or a dead victim ends feeding; the exploding type arms only
                     // if the victim is still alive.
@@ -354,7 +355,7 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         // line toward where it was.
         firstChunk.pos = bodyChunk.pos + Custom.DirVec(bodyChunk.pos, firstChunk.pos) * bodyChunk.rad + Custom.DirVec(bodyChunk.pos, firstChunk.pos) * 11f;
         stuckPos = Custom.RotateAroundOrigo(firstChunk.pos - StuckInChunkPos(bodyChunk), -Custom.VecToDeg(bodyChunk.Rotation));
-        stuckDir = Custom.RotateAroundOrigo(Custom.DirVec(firstChunk.pos, Custom.DirVec(firstChunk.pos, bodyChunk.pos)), -Custom.VecToDeg(bodyChunk.Rotation));
+        stuckDir = Custom.RotateAroundOrigo(Custom.DirVec(firstChunk.pos, bodyChunk.pos), -Custom.VecToDeg(bodyChunk.Rotation));
         // Non-exclusive, so other grasps on the same chunk can coexist.
         Grab(otherObject, 0, otherChunk, Creature.Grasp.Shareability.NonExclusive, 0f, false, false);
         if ((otherObject as Creature).graphicsModule != null)
