@@ -3,7 +3,6 @@
  * original method, while the creature, sandbox and blood-loss hooks are installed only once.
  */
 using BepInEx;
-using UnityEngine;
 
 namespace Mosquitoes
 {

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Menu;
-using System.Runtime.CompilerServices;
-using System.Reflection.Emit;
 using UnityEngine;
 
 namespace Mosquitoes;

@@ -1,8 +1,3 @@
-using Menu;
-using MoreSlugcats;
-using RWCustom;
-using System;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Mosquitoes

@@ -828,9 +828,3 @@ namespace Menu
             (ref int[] scores) => scores = new int[MultiplayerUnlocks.SandboxUnlockID.values.Count])(ref killScores);
     }
 }
-
-namespace MoreSlugcats
-{
-    /// <summary>The mod names this namespace of the game; nothing in it is used.</summary>
-    public static class MoreSlugcatsEnums { }
-}
