@@ -294,13 +294,13 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
 
     private void MoveTowards(Vector2 moveTo)
     {
-        Vector2 vector3 = Custom.DirVec(firstChunk.pos, moveTo);
-        travelDir = vector3;
+        Vector2 direction = Custom.DirVec(firstChunk.pos, moveTo);
+        travelDir = direction;
         // Adds back gravity, reduced by buoyancy in water, to cancel falling so the mosquito
         // hovers.
         bodyChunks[0].vel.y = bodyChunks[0].vel.y + Mathf.Lerp(gravity, gravity - buoyancy, bodyChunks[0].submersion);
-        firstChunk.pos = firstChunk.pos + vector3;
-        firstChunk.vel += vector3 * 2f;
+        firstChunk.pos = firstChunk.pos + direction;
+        firstChunk.vel += direction * 2f;
         // With the push of 2 and damping of 0.85, speed settles where v = (v + 2) * 0.85, about
         // 11.3 per tick.
         firstChunk.vel *= 0.85f;

@@ -15,10 +15,10 @@ namespace Mosquitoes
 		public void Awake()
 		{
 			instance = this;
-            On.StaticWorld.InitStaticWorld += InitSW;
+            On.StaticWorld.InitStaticWorld += InitStaticWorld;
 		}
 
-        private static void InitSW(
+        private static void InitStaticWorld(
             On.StaticWorld.orig_InitStaticWorld orig)
         {
 			EnumExt_Mosquitoes.UnregisterValues();

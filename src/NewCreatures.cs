@@ -33,19 +33,19 @@ internal static class NewCreatures
 
     public static CreatureTemplate.Type WorldLoader_CreatureTypeFromString(On.WorldLoader.orig_CreatureTypeFromString orig, string s)
     {
-        string sAll = s.ToLower();
+        string lowered = s.ToLower();
 
-        if (sAll == "mos"
+        if (lowered == "mos"
             )
         {
             return EnumExt_Mosquitoes.Mosquito;
         }
 
-        if (sAll == "emos"  || sAll == "e mos" || sAll == "mose" || sAll == "mos e" || sAll == "exploding mosquito")
+        if (lowered == "emos"  || lowered == "e mos" || lowered == "mose" || lowered == "mos e" || lowered == "exploding mosquito")
         {
             return EnumExt_Mosquitoes.ExplodingMosquito;
         }
-        if (sAll == "amos" || sAll == "a mos" || sAll == "mosa" || sAll == "mos a" || sAll == "angry mosquito")
+        if (lowered == "amos" || lowered == "a mos" || lowered == "mosa" || lowered == "mos a" || lowered == "angry mosquito")
         {
             return EnumExt_Mosquitoes.AngryMosquito;
         }
@@ -132,8 +132,8 @@ internal static class NewCreatures
     {
         List<CreatureTemplate> creatureTemplates = new List<CreatureTemplate>();
         creatureTemplates.AddRange(StaticWorld.creatureTemplates);
-        List<TileTypeResistance> list = new List<TileTypeResistance>();
-        List<TileConnectionResistance> list2 = new List<TileConnectionResistance>();
+        List<TileTypeResistance> tileResistances = new List<TileTypeResistance>();
+        List<TileConnectionResistance> connectionResistances = new List<TileConnectionResistance>();
         CreatureTemplate preBakedPathingCreature = null;
 
         for (int i = 0; i < creatureTemplates.Count; i++)
@@ -144,20 +144,20 @@ internal static class NewCreatures
             }
         }
 
-        CreatureTemplate tempMos;
+        CreatureTemplate mosquitoTemplate;
 
-        list.Clear();
-        list2.Clear();
-        list.Add(new TileTypeResistance(AItile.Accessibility.Air, 1f, PathCost.Legality.Allowed));
-        list2.Add(new TileConnectionResistance(MovementConnection.MovementType.Standard, 1f, PathCost.Legality.Allowed));
-        list2.Add(new TileConnectionResistance(MovementConnection.MovementType.OpenDiagonal, 1f, PathCost.Legality.Allowed));
-        list2.Add(new TileConnectionResistance(MovementConnection.MovementType.ShortCut, 1f, PathCost.Legality.Allowed));
-        list2.Add(new TileConnectionResistance(MovementConnection.MovementType.NPCTransportation, 10f, PathCost.Legality.Allowed));
-        list2.Add(new TileConnectionResistance(MovementConnection.MovementType.OffScreenMovement, 1f, PathCost.Legality.Allowed));
-        list2.Add(new TileConnectionResistance(MovementConnection.MovementType.BetweenRooms, 1f, PathCost.Legality.Allowed));
-        tempMos = new CreatureTemplate(EnumExt_Mosquitoes.Mosquito, null, list, list2, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Ignores, 0f));
+        tileResistances.Clear();
+        connectionResistances.Clear();
+        tileResistances.Add(new TileTypeResistance(AItile.Accessibility.Air, 1f, PathCost.Legality.Allowed));
+        connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.Standard, 1f, PathCost.Legality.Allowed));
+        connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.OpenDiagonal, 1f, PathCost.Legality.Allowed));
+        connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.ShortCut, 1f, PathCost.Legality.Allowed));
+        connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.NPCTransportation, 10f, PathCost.Legality.Allowed));
+        connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.OffScreenMovement, 1f, PathCost.Legality.Allowed));
+        connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.BetweenRooms, 1f, PathCost.Legality.Allowed));
+        mosquitoTemplate = new CreatureTemplate(EnumExt_Mosquitoes.Mosquito, null, tileResistances, connectionResistances, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Ignores, 0f));
 
-        creatureTemplates.Add(tempMos);
+        creatureTemplates.Add(mosquitoTemplate);
         creatureTemplates[creatureTemplates.Count - 1].abstractedLaziness = 200;
         creatureTemplates[creatureTemplates.Count - 1].baseDamageResistance = 0.15f;
         creatureTemplates[creatureTemplates.Count - 1].baseStunResistance = 0.2f;
@@ -181,17 +181,17 @@ internal static class NewCreatures
         creatureTemplates[creatureTemplates.Count - 1].dangerousToPlayer = 0.4f;
         creatureTemplates[creatureTemplates.Count - 1].lungCapacity = 120;
 
-        creatureTemplates.Add(new CreatureTemplate(EnumExt_Mosquitoes.ExplodingMosquito, tempMos, list, list2, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Uncomfortable, 0f)));
+        creatureTemplates.Add(new CreatureTemplate(EnumExt_Mosquitoes.ExplodingMosquito, mosquitoTemplate, tileResistances, connectionResistances, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Uncomfortable, 0f)));
         creatureTemplates[creatureTemplates.Count - 1].name = "ExplodingMosquito";
 
-        creatureTemplates.Add(new CreatureTemplate(EnumExt_Mosquitoes.AngryMosquito, tempMos, list, list2, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Eats, 0.5f)));
+        creatureTemplates.Add(new CreatureTemplate(EnumExt_Mosquitoes.AngryMosquito, mosquitoTemplate, tileResistances, connectionResistances, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Eats, 0.5f)));
         creatureTemplates[creatureTemplates.Count - 1].name = "AngryMosquito";
 
-        int num = CreatureTemplate.Type.values.Count;
+        int typeCount = CreatureTemplate.Type.values.Count;
 
 
 
-        StaticWorld.creatureTemplates = new CreatureTemplate[num];
+        StaticWorld.creatureTemplates = new CreatureTemplate[typeCount];
 
         for (int k = 0; k < creatureTemplates.Count; k++)
         {
@@ -215,11 +215,11 @@ internal static class NewCreatures
                 creatureTemplate = StaticWorld.creatureTemplates[j] = new CreatureTemplate(new CreatureTemplate.Type(CreatureTemplate.Type.values.entries[j], register: false), null, new List<TileTypeResistance>(), new List<TileConnectionResistance>(), new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Ignores, 0f));
             }
 
-            int num3 = creatureTemplate.relationships.Length;
-            if (num3 < num)
+            int relationshipCount = creatureTemplate.relationships.Length;
+            if (relationshipCount < typeCount)
             {
-                Array.Resize(ref creatureTemplate.relationships, num);
-                for (int l = num3; l < num; l++)
+                Array.Resize(ref creatureTemplate.relationships, typeCount);
+                for (int l = relationshipCount; l < typeCount; l++)
                 {
                     creatureTemplate.relationships[l] = creatureTemplate.relationships[0];
                 }

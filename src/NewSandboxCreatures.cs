@@ -13,9 +13,9 @@ namespace Mosquitoes
             On.Menu.SandboxSettingsInterface.DefaultKillScores += DefaultKillScores;
             On.MultiplayerUnlocks.SandboxUnlockForSymbolData += SandboxUnlockForSymbolData;
             On.MultiplayerUnlocks.SymbolDataForSandboxUnlock += SandboxIcon;
-            On.CreatureSymbol.ColorOfCreature += BGSSpriteColor;
-            On.CreatureSymbol.SpriteNameOfCreature += BGSSpriteName;
-            On.MultiplayerUnlocks.SandboxItemUnlocked += Unlock;
+            On.CreatureSymbol.ColorOfCreature += ColorOfCreature;
+            On.CreatureSymbol.SpriteNameOfCreature += SpriteNameOfCreature;
+            On.MultiplayerUnlocks.SandboxItemUnlocked += SandboxItemUnlocked;
             MultiplayerUnlocks.CreatureUnlockList.Add(EnumExt_Mosquitoes.MosquitoUnlock);
             MultiplayerUnlocks.CreatureUnlockList.Add(EnumExt_Mosquitoes.ExplodingMosquitoUnlock);
             MultiplayerUnlocks.CreatureUnlockList.Add(EnumExt_Mosquitoes.AngryMosquitoUnlock);
@@ -30,7 +30,7 @@ namespace Mosquitoes
 
         }
 
-        private static bool Unlock(On.MultiplayerUnlocks.orig_SandboxItemUnlocked orig, MultiplayerUnlocks self, MultiplayerUnlocks.SandboxUnlockID unlock)
+        private static bool SandboxItemUnlocked(On.MultiplayerUnlocks.orig_SandboxItemUnlocked orig, MultiplayerUnlocks self, MultiplayerUnlocks.SandboxUnlockID unlock)
         {
             return unlock == EnumExt_Mosquitoes.MosquitoUnlock || unlock == EnumExt_Mosquitoes.ExplodingMosquitoUnlock || unlock == EnumExt_Mosquitoes.AngryMosquitoUnlock|| unlock == EnumExt_Mosquitoes.AngryMosquitoUnlock|| orig(self, unlock);
         }
@@ -71,7 +71,7 @@ namespace Mosquitoes
             return orig(unlockID);
         }
 
-        private static UnityEngine.Color BGSSpriteColor(On.CreatureSymbol.orig_ColorOfCreature orig, IconSymbol.IconSymbolData iconData)
+        private static UnityEngine.Color ColorOfCreature(On.CreatureSymbol.orig_ColorOfCreature orig, IconSymbol.IconSymbolData iconData)
         {
             if (iconData.critType == EnumExt_Mosquitoes.Mosquito)
             {
@@ -88,7 +88,7 @@ namespace Mosquitoes
             return orig(iconData);
         }
 
-        private static string BGSSpriteName(On.CreatureSymbol.orig_SpriteNameOfCreature orig, IconSymbol.IconSymbolData iconData)
+        private static string SpriteNameOfCreature(On.CreatureSymbol.orig_SpriteNameOfCreature orig, IconSymbol.IconSymbolData iconData)
         {
             if (iconData.critType == EnumExt_Mosquitoes.Mosquito || iconData.critType == EnumExt_Mosquitoes.ExplodingMosquito || iconData.critType == EnumExt_Mosquitoes.AngryMosquito)
             {
