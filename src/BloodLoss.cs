@@ -82,7 +82,7 @@ internal static class BloodLoss
             // zero.
             data.bloodLoss = Mathf.Max(data.bloodLoss, 0);
         }
-        else if (creature.State != null && creature.State is HealthState healthState)
+        else if (creature.State is HealthState healthState)
         {
             // The health path has no clamp, so negative amounts raise health.
             healthState.health -= amount;

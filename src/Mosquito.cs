@@ -137,7 +137,7 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         switch (mode)
         {
             case Mode.Free:
-                needleDir = needleDir + travelDir * 0.1f;
+                needleDir += travelDir * 0.1f;
                 // Forces y to -0.1 or lower before normalising, so the needle always points
                 // downward in flight.
                 needleDir.y = -Mathf.Abs(needleDir.y) - 0.1f;
@@ -298,8 +298,8 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         travelDir = direction;
         // Adds back gravity, reduced by buoyancy in water, to cancel falling so the mosquito
         // hovers.
-        bodyChunks[0].vel.y = bodyChunks[0].vel.y + Mathf.Lerp(gravity, gravity - buoyancy, bodyChunks[0].submersion);
-        firstChunk.pos = firstChunk.pos + direction;
+        bodyChunks[0].vel.y += Mathf.Lerp(gravity, gravity - buoyancy, bodyChunks[0].submersion);
+        firstChunk.pos += direction;
         firstChunk.vel += direction * 2f;
         // With the push of 2 and damping of 0.85, speed settles where v = (v + 2) * 0.85, about
         // 11.3 per tick.
@@ -314,7 +314,7 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         // being flown.
         if (followingConnection.type == MovementConnection.MovementType.ShortCut || followingConnection.type == MovementConnection.MovementType.NPCTransportation)
         {
-            enteringShortCut = new IntVector2?(followingConnection.StartTile);
+            enteringShortCut = followingConnection.StartTile;
             if (followingConnection.type == MovementConnection.MovementType.NPCTransportation)
             {
                 NPCTransportationDestination = followingConnection.destinationCoord;
@@ -322,8 +322,7 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         }
         else
         {
-            Vector2 moveTo = room.MiddleOfTile(followingConnection.DestTile);
-            MoveTowards(moveTo);
+            MoveTowards(room.MiddleOfTile(followingConnection.DestTile));
         }
         lastFollowedConnection = followingConnection;
     }
@@ -366,7 +365,7 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         // less so when heavier.
         if (grasps[0].grabbed is Creature)
         {
-            (grasps[0].grabbed as Creature).Violence(firstChunk, new Vector2?(Custom.DirVec(firstChunk.pos, bodyChunk.pos) * 2f), bodyChunk, null, Creature.DamageType.Stab, 0.07f, 3f);
+            (grasps[0].grabbed as Creature).Violence(firstChunk, Custom.DirVec(firstChunk.pos, bodyChunk.pos) * 2f, bodyChunk, null, Creature.DamageType.Stab, 0.07f, 3f);
         }
         else
         {
@@ -427,8 +426,8 @@ public class Mosquito : InsectoidCreature, IPlayerEdible
         {
             Die();
         }
-        room.PlaySound(bites != 0 ? SoundID.Slugcat_Bite_Fly : SoundID.Slugcat_Final_Bite_Fly, base.mainBodyChunk.pos);
-        base.mainBodyChunk.MoveFromOutsideMyUpdate(eu, grasp.grabber.mainBodyChunk.pos);
+        room.PlaySound(bites != 0 ? SoundID.Slugcat_Bite_Fly : SoundID.Slugcat_Final_Bite_Fly, mainBodyChunk.pos);
+        mainBodyChunk.MoveFromOutsideMyUpdate(eu, grasp.grabber.mainBodyChunk.pos);
         // The eaten == 0 guard lets this run once; with bloat 1 and sizeFac 1, -0.25 restores a
         // quarter of blood loss, clamped at zero.
         if (bites < 1 && eaten == 0)

@@ -20,9 +20,9 @@ internal static class NewCreatures
     //GRABABILITY
     private static Player.ObjectGrabability Player_Grabability(On.Player.orig_Grabability orig, Player self, PhysicalObject obj)
     {
-        if (obj is Mosquito)
+        if (obj is Mosquito mosquito)
         {
-            if (((Mosquito)obj).grasps[0] != null && ((Mosquito)obj).grasps[0].grabbed == self)
+            if (mosquito.grasps[0] != null && mosquito.grasps[0].grabbed == self)
                 return Player.ObjectGrabability.CantGrab;
 
             return Player.ObjectGrabability.OneHand;
@@ -86,10 +86,7 @@ internal static class NewCreatures
 
     public static void RealizePatch(On.AbstractCreature.orig_Realize orig, AbstractCreature self)
     {
-        if (self.realizedCreature != null)
-        {
-        }
-        else
+        if (self.realizedCreature == null)
         {
             CreatureTemplate.Type toptype = self.creatureTemplate.TopAncestor().type;
             if (toptype == EnumExt_Mosquitoes.Mosquito)
@@ -146,8 +143,6 @@ internal static class NewCreatures
 
         CreatureTemplate mosquitoTemplate;
 
-        tileResistances.Clear();
-        connectionResistances.Clear();
         tileResistances.Add(new TileTypeResistance(AItile.Accessibility.Air, 1f, PathCost.Legality.Allowed));
         connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.Standard, 1f, PathCost.Legality.Allowed));
         connectionResistances.Add(new TileConnectionResistance(MovementConnection.MovementType.OpenDiagonal, 1f, PathCost.Legality.Allowed));

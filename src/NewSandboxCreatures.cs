@@ -71,7 +71,7 @@ namespace Mosquitoes
             return orig(unlockID);
         }
 
-        private static UnityEngine.Color ColorOfCreature(On.CreatureSymbol.orig_ColorOfCreature orig, IconSymbol.IconSymbolData iconData)
+        private static Color ColorOfCreature(On.CreatureSymbol.orig_ColorOfCreature orig, IconSymbol.IconSymbolData iconData)
         {
             if (iconData.critType == EnumExt_Mosquitoes.Mosquito)
             {
