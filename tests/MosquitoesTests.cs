@@ -1,6 +1,6 @@
 /*
- * One test a job of the mod, run through the plug-in as the host loads it, with the rules each
- * job rests on grouped beside it.
+ * One test for each thing the mod does, run through the plug-in as the host loads it, with the
+ * rules that each rests on grouped beside it.
  */
 using UnityEngine;
 using Xunit;
@@ -10,7 +10,7 @@ using RelationType = CreatureTemplate.Relationship.Type;
 
 namespace Mosquitoes.Tests;
 
-public class JobTests
+public class MosquitoesTests
 {
     private static RelationType Relation(Type a, Type b) => StaticWorld.GetCreatureTemplate(a).CreatureRelationship(StaticWorld.GetCreatureTemplate(b)).type;
 
